@@ -308,7 +308,7 @@ public class Scene
                     Node("Level_Tutorial", -300, -100);
                     Node("Level_1", -100, -100, NewLevel(1, "First Fare", 20));
                     Node("Level_Tutorial_2", -100, 100);
-                    Node("Level_2", 100, 100, NewLevel(2, "Rush Hour", 34));
+                    Node("Level_2", 100, 100, NewLevel(2, "Rush Hour", 38));
                 }, typeof(RectTransform)),
                 Group("MapPage2", _ =>
                 {
