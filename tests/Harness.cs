@@ -79,8 +79,14 @@ public static class Harness
         string.Join(",", Enumerable.Range(0, _total).Select(i => i < _gold ? "2" : i < _gold + _done ? "1" : "0"));
 }
 
-/// <summary>Each test starts in a fresh save folder.</summary>
-public abstract class GameTest
+/// <summary>Each test starts in a fresh save folder, removed after it.</summary>
+public abstract class GameTest : System.IDisposable
 {
     protected GameTest() => Harness.NewFolder();
+
+    public void Dispose()
+    {
+        Facepunch.Steamworks.Client.Instance?.Dispose();
+        Directory.Delete(Harness.Folder, true);
+    }
 }

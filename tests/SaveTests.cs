@@ -4,11 +4,11 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class SaveTests
+public class SaveTests : GameTest
 {
     public SaveTests()
     {
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("save").FullName;
+        Application.persistentDataPath = Harness.Folder;
     }
 
     [Fact]
