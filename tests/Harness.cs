@@ -88,5 +88,6 @@ public abstract class GameTest : System.IDisposable
     {
         Facepunch.Steamworks.Client.Instance?.Dispose();
         Directory.Delete(Harness.Folder, true);
+        Xunit.Assert.Empty(Engine.Errors);
     }
 }

@@ -17,14 +17,12 @@ namespace Facepunch.Steamworks
     {
         public static Client Instance { get; private set; }
 
-        public uint AppId { get; }
         public RemoteStorage RemoteStorage { get; }
         public Stats Stats { get; } = new Stats();
         public Achievements Achievements { get; }
 
         public Client(uint _appId)
         {
-            AppId = _appId;
             string _folder = Path.Combine(UnityEngine.Application.persistentDataPath, "SteamCloud");
             Directory.CreateDirectory(_folder);
             RemoteStorage = new RemoteStorage(_folder);

@@ -16,7 +16,7 @@ namespace Rewired
             public Player GetPlayer(int _playerId)
             {
                 if (!Players.TryGetValue(_playerId, out Player _player))
-                    Players[_playerId] = _player = new Player(_playerId);
+                    Players[_playerId] = _player = new Player();
                 return _player;
             }
         }
@@ -35,9 +35,7 @@ namespace Rewired
             ["Right"] = KeyCode.JoystickButton13,
         };
 
-        public int id { get; }
-
-        internal Player(int _id) { id = _id; }
+        internal Player() { }
 
         public bool GetButtonDown(string _actionName) =>
             ActionButtons.TryGetValue(_actionName, out KeyCode _button) && Input.GetKeyDown(_button);

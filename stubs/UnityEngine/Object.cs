@@ -30,13 +30,11 @@ namespace UnityEngine
         public static bool operator !=(Object _a, Object _b) => !(_a == _b);
         public override bool Equals(object _other) => _other is Object _obj ? this == _obj : _other == null && IsNull(this);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name;
 
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object _obj) => Engine.Destroy(_obj);
 
         public static T Instantiate<T>(T _original, Transform _parent) where T : Object => Engine.Instantiate(_original, _parent);
-        public static T Instantiate<T>(T _original) where T : Object => Engine.Instantiate(_original, null);
     }
 
     public sealed class GameObject : Object
@@ -46,8 +44,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf { get; internal set; } = true;
         public bool activeInHierarchy { get; internal set; } = true;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string _name, params Type[] _components)
         {
@@ -154,8 +150,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => _parent; set => SetParent(value); }
-        public int childCount => Children.Count;
-        public Transform GetChild(int _index) => Children[_index];
 
         public void SetParent(Transform _newParent, bool _worldPositionStays = true)
         {
