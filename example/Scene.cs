@@ -19,9 +19,8 @@ public class Scene
     public readonly Dictionary<Sprite, char> MapChars = new Dictionary<Sprite, char>();
     /// <summary>Each road sprite's exits before rotation: 1 north, 2 east, 4 south, 8 west.</summary>
     public readonly Dictionary<Sprite, int> RoadExits = new Dictionary<Sprite, int>();
-    public readonly List<LevelData> Levels = new List<LevelData>();
 
-    public GameObject Root, GameGrid, MainMenu, LevelSelectMenu;
+    public GameObject Root, GameGrid;
     public Transform GoodnessMask;
 
     Transform Parent;
@@ -122,7 +121,6 @@ public class Scene
         _level.BusTimer = _busTimer;
         _level.LevelImage = new Texture2D(2, 2);
         _level.LevelImage.LoadImage(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, LevelFolder, _level.name + ".png")));
-        Levels.Add(_level);
         return _level;
     }
 
@@ -230,7 +228,7 @@ public class Scene
         #region Main menu
 
         TabGroup _tabs = null;
-        MainMenu = Group("MainMenu", _go =>
+        GameObject _mainMenu = Group("MainMenu", _go =>
         {
             _tabs = _go.AddComponent<TabGroup>();
             _tabs.TabButtons = new List<TabButton>();
@@ -252,14 +250,14 @@ public class Scene
         _tabs.SelectedTab = _tabs.TabButtons[0];
         _tabs.MenuSelect = Clip("MenuSelect");
         _tabs.MenuConfirm = Clip("MenuConfirm");
-        _tabs.MainMenu = MainMenu;
+        _tabs.MainMenu = _mainMenu;
         _control.MusicMenuOption = _tabs.TabButtons[1].gameObject;
         _control.SFXMenuOption = _tabs.TabButtons[2].gameObject;
         _control.WindowedMenuOption = _tabs.TabButtons[3].gameObject;
         _tabs.TabButtons[1].OnTabSelected.AddListener(_control.ToggleMusic);
         _tabs.TabButtons[2].OnTabSelected.AddListener(_control.ToggleSFX);
         _tabs.TabButtons[3].OnTabSelected.AddListener(_control.ToggleWindowed);
-        _menu.MainMenu = _splash.MainMenu = _credits.MainMenu = MainMenu;
+        _menu.MainMenu = _splash.MainMenu = _credits.MainMenu = _mainMenu;
         _menu.MenuMusic = Clip("MenuMusic");
 
         #endregion
@@ -289,7 +287,7 @@ public class Scene
         #region Level select
 
         LevelSelect _select = null;
-        LevelSelectMenu = Group("LevelSelect", _go =>
+        GameObject _levelSelect = Group("LevelSelect", _go =>
         {
             _select = _go.AddComponent<LevelSelect>();
             Dictionary<string, LevelSelectNode> _nodes = new Dictionary<string, LevelSelectNode>();
@@ -339,8 +337,8 @@ public class Scene
             _select.ProgressCount = UIText("ProgressCount").gameObject;
             _select.TutorialReturnPrompt = Prompt("TutorialReturnPrompt");
         }, typeof(RectTransform));
-        _select.MainMenu = MainMenu;
-        _select.LevelSelectMenu = _tabs.LevelSelect = _menu.LevelSelectObject = _splash.LevelSelect = LevelSelectMenu;
+        _select.MainMenu = _mainMenu;
+        _select.LevelSelectMenu = _tabs.LevelSelect = _menu.LevelSelectObject = _splash.LevelSelect = _levelSelect;
         _select.MenuSelect = _tabs.MenuSelect;
         _select.MenuConfirm = _tabs.MenuConfirm;
         _select.ReadTutorial = _readTutorial;
@@ -354,7 +352,6 @@ public class Scene
         GameObject _prefabs = new GameObject("Prefabs");
         _prefabs.SetActive(false);
         Parent = _prefabs.transform;
-        GridManager _grid = null;
 
         GridTile _tilePrefab = null;
         Group("GridTile", _go => (_tilePrefab = _go.AddComponent<GridTile>()).TileSprite = Renderer("TileSprite", _sprites.Empty));
@@ -397,7 +394,7 @@ public class Scene
 
         GameGrid = Add("GameGrid");
         GameGrid.SetActive(false);
-        _grid = GameGrid.AddComponent<GridManager>();
+        GridManager _grid = GameGrid.AddComponent<GridManager>();
         _grid.GridTile = _tilePrefab;
         _grid.Player = _busPrefab.GetComponent<GridObject>();
         _grid.GhostObj = _ghostPrefab.GetComponent<GridObject>();
