@@ -83,9 +83,8 @@ public class Achievements: MonoBehaviour
             Debug.Log("Loading achievement key list... " + s);
         }
 
-        // Splitting an empty string gives one empty entry, so the list can hold "".
-        // SaveAchievementProgress skips empty keys.
-        string[] keys = s.Split(char.Parse(","));
+        // Empty entries are dropped, so an empty list loads no key and sends none to Steam.
+        string[] keys = s.Split(new char[] { char.Parse(",") }, System.StringSplitOptions.RemoveEmptyEntries);
 
         AchievementKeyList.Clear();
 

@@ -15,6 +15,7 @@ public class Audio : MonoBehaviour
     public float MusicVolume { get; private set; } = 1;
     public float SFXVolume { get; private set; } = 1;
     bool musicCrossfadeActive;
+    Coroutine musicCrossfade;
 
     [Header("GameSFX")]
     public AudioClip GameTransition;
@@ -85,7 +86,7 @@ public class Audio : MonoBehaviour
             if (_lock)
             {
                 // Compares the new clip's length in seconds with the old source's play position.
-                // If the clip is long enough, the sample position is copied across.
+                // If the clip is long enough, the play position in seconds is copied across.
                 if (musicSources[activeMusicSourceIndex].clip.length < musicSources[1 - activeMusicSourceIndex].time)
                 {
                     // If the new song is shorter than the last one, set play time to 0
@@ -94,7 +95,7 @@ public class Audio : MonoBehaviour
                 else
                 {
                     // If the new song is long enough, sync the play time
-                    musicSources[activeMusicSourceIndex].timeSamples = musicSources[1 - activeMusicSourceIndex].timeSamples;
+                    musicSources[activeMusicSourceIndex].time = musicSources[1 - activeMusicSourceIndex].time;
                     musicSources[activeMusicSourceIndex].Play();
                 }
             }
@@ -104,7 +105,10 @@ public class Audio : MonoBehaviour
             }
 
             musicSources[activeMusicSourceIndex].Play();
-            StartCoroutine(AnimateMusicCrossfade(_fadeLength));
+            // A fade still running is stopped, so only the newest fade sets the volumes.
+            if (musicCrossfade != null)
+                StopCoroutine(musicCrossfade);
+            musicCrossfade = StartCoroutine(AnimateMusicCrossfade(_fadeLength));
         }
     }
 

@@ -51,7 +51,7 @@ public class GridManager : MonoBehaviour
                     _tempTile.SetRoad(true);
                 if (_tempColor == Color.red)
                     _tempTile.SetHeck(true);
-                if (_tempColor == Color.yellow)
+                if (_tempColor == new Color(1, 1, 0))
                     _tempTile.SetHeaven(true);
                 if (_tempColor == Color.magenta)
                 {

@@ -35,6 +35,7 @@ public class PlayTests : GameTest
         Assert.Equal('B', Cell(_screen, 8, 1));
         Assert.Equal("20", Fuel(_screen));
         Assert.StartsWith("GameplayMusic", Track(_screen));
+        Assert.True(GridManager.Init.GridTiles[8, 5].IsHeaven, "a pure yellow pixel makes a heaven tile");
 
         string _gates = "";
         for (int i = 0; i < 4; i++, Engine.Run(0.5f))
