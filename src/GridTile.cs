@@ -15,7 +15,7 @@ public class GridTile : MonoBehaviour
     private bool SpawnBadGhost = false;
     private bool SpawnNeutralGhost = false;
     private bool SpawnHorizontalCar = false;
-    private bool SpawnVetricalCar = false;
+    private bool SpawnVerticalCar = false;
     // ———————————————— ————————————————
 
     // ———————————————— ROAD VARIABLES ————————————————
@@ -205,7 +205,7 @@ public class GridTile : MonoBehaviour
             ChildObj.GetComponent<Car>().Horizontal = true;
         }
 
-        if (SpawnVetricalCar)
+        if (SpawnVerticalCar)
         {
             GridManager.Init.SpawnObject(GridManager.Init.Car, GridPos);
             ChildObj.GetComponent<Car>().Horizontal = false;
@@ -263,7 +263,7 @@ public class GridTile : MonoBehaviour
         }
         else
         {
-            SpawnVetricalCar = true;
+            SpawnVerticalCar = true;
         }
     }
 
