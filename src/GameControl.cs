@@ -289,11 +289,11 @@ public class GameControl : MonoBehaviour
                 // 10 random attempts only for constrictive bus
                 for (int i = 0; i < 10; i++)
                 {
-                    int _tempInt = UnityEngine.Random.Range(0, BusSeats.Length);
-                    if (BusSeats[_tempInt] == 0)
+                    int _seat = UnityEngine.Random.Range(0, BusSeats.Length);
+                    if (BusSeats[_seat] == 0)
                     {
-                        BusSeats[_tempInt] = 3;
-                        SeatUI.SetSeat(_tempInt, Ghost.GhostType.Neutral);
+                        BusSeats[_seat] = 3;
+                        SeatUI.SetSeat(_seat, Ghost.GhostType.Neutral);
                         _PlacedInMiddle = true;
                         break;
                     }
@@ -327,16 +327,12 @@ public class GameControl : MonoBehaviour
     public void ToggleMusic()
     {
         // The value is reduced modulo 3 in SetMusic, so toggling cycles Off, Low, On, Off.
-        int _tempInt = PrefMusic + 1;
-        PrefMusic = _tempInt;
-        SetMusic(_tempInt);
+        SetMusic(PrefMusic + 1);
     }
 
     public void ToggleSFX()
     {
-        int _tempInt = PrefSFX + 1;
-        PrefSFX = _tempInt;
-        SetSFX(_tempInt);
+        SetSFX(PrefSFX + 1);
     }
 
     public void ToggleWindowed()
@@ -373,13 +369,13 @@ public class GameControl : MonoBehaviour
         // Screen is wider that 16 x 9, height is width to convert
         if (Screen.currentResolution.width * 9 > Screen.currentResolution.height * 16)
         {
-            int _tempInt = Mathf.RoundToInt(Screen.currentResolution.height * _perc);
-            Screen.SetResolution(Mathf.RoundToInt(_tempInt * 1.7777778f), _tempInt, false);
+            int _height = Mathf.RoundToInt(Screen.currentResolution.height * _perc);
+            Screen.SetResolution(Mathf.RoundToInt(_height * 1.7777778f), _height, false);
         }
         else // Screen is narrower, assume 16 x 9, width to convert
         {
-            int _tempInt = Mathf.RoundToInt(Screen.currentResolution.width * _perc);
-            Screen.SetResolution(_tempInt, Mathf.RoundToInt(_tempInt * 0.5625f), false);
+            int _width = Mathf.RoundToInt(Screen.currentResolution.width * _perc);
+            Screen.SetResolution(_width, Mathf.RoundToInt(_width * 0.5625f), false);
         }
     }
 
@@ -426,16 +422,16 @@ public class GameControl : MonoBehaviour
         {
             PrefLevelProgress[29] = "2";
             Debug.Log("===UPDATING LEVEL PROGRESS===");
-            string[] _tempArray = new string[50];
-            for (int i = 0; i < _tempArray.Length; i++)
+            string[] _paddedProgress = new string[50];
+            for (int i = 0; i < _paddedProgress.Length; i++)
             {
                 if (i < PrefLevelProgress.Length)
-                    _tempArray[i] = PrefLevelProgress[i];
+                    _paddedProgress[i] = PrefLevelProgress[i];
                 else
-                    _tempArray[i] = "0";
+                    _paddedProgress[i] = "0";
             }
 
-            PrefLevelProgress = _tempArray;
+            PrefLevelProgress = _paddedProgress;
             SaveLevelProgress();
         }
     }
