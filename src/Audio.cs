@@ -28,7 +28,7 @@ public class Audio : MonoBehaviour
         Init = this;
         musicSources = new AudioSource[2];
 
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < musicSources.Length; i++)
         {
             GameObject newMusicSource = new GameObject("MusicSource" + (i + 1));
             musicSources[i] = newMusicSource.AddComponent<AudioSource>();

@@ -142,7 +142,7 @@ public class GridManager : MonoBehaviour
     {
         GridObject _newObject = Instantiate(_object, transform);
         _newObject.transform.parent = ObjectPool;
-        MoveObject(_newObject, new Vector2Int(_gridPos.x, _gridPos.y));
+        MoveObject(_newObject, _gridPos);
     }
 
     public bool MoveObject(GridObject _object, Vector2Int _pos)
@@ -154,7 +154,7 @@ public class GridManager : MonoBehaviour
         // stands on.
         if (!_tile.ChildObj && _object.ParentTile != _tile)
         {
-            _object.MoveToTile(GridTiles[_pos.x, _pos.y]);
+            _object.MoveToTile(_tile);
             _tile.SetChildObj(_object);
             return true;
         }

@@ -283,7 +283,7 @@ public class SteamIntegration : MonoBehaviour
 				
 						foreach (Achievement A in Achievements.AllAchievements)
 						{
-							if ((A.SteamKey == SteamAchievement.Id))	
+							if (A.SteamKey == SteamAchievement.Id)	
 							{
 								// Each Steam-unlocked achievement is matched to every local
 								// achievement that has the same SteamKey.
@@ -318,8 +318,8 @@ public class SteamIntegration : MonoBehaviour
 		rijndaelEncryption.Mode = CipherMode.ECB;
 		rijndaelEncryption.Padding = PaddingMode.PKCS7;
 
-		ICryptoTransform withIV = rijndaelEncryption.CreateEncryptor();
-		byte[] result = withIV.TransformFinalBlock(textBytes, 0, textBytes.Length);
+		ICryptoTransform encryptor = rijndaelEncryption.CreateEncryptor();
+		byte[] result = encryptor.TransformFinalBlock(textBytes, 0, textBytes.Length);
 
 		return System.Convert.ToBase64String(result, 0, result.Length);
 	}
@@ -334,8 +334,8 @@ public class SteamIntegration : MonoBehaviour
 		rijndaelDecryption.Mode = CipherMode.ECB;
 		rijndaelDecryption.Padding = PaddingMode.PKCS7;
 
-		ICryptoTransform withIV = rijndaelDecryption.CreateDecryptor();
-		byte[] result = withIV.TransformFinalBlock(textBytes, 0, textBytes.Length);
+		ICryptoTransform decryptor = rijndaelDecryption.CreateDecryptor();
+		byte[] result = decryptor.TransformFinalBlock(textBytes, 0, textBytes.Length);
 
 		return Encoding.UTF8.GetString(result);
 	}
